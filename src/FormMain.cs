@@ -1,0 +1,8 @@
+using System.Windows.Forms;
+
+namespace CPS_NoneDisplay
+{
+    public class FormMain : Form
+    {
+    }
+}
