@@ -19,6 +19,7 @@ namespace CPS_NoneDisplay
             Text = "密码";
             ClientSize = new System.Drawing.Size(220, 70);
             FormBorderStyle = FormBorderStyle.FixedDialog;
+            StartPosition = FormStartPosition.CenterParent;
             textBoxPwd.SetBounds(10, 10, 200, 20);
             textBoxPwd.UseSystemPasswordChar = true;
             buttonOK.SetBounds(135, 38, 75, 24);

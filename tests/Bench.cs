@@ -1,5 +1,4 @@
 using System;
-using System.IO.Ports;
 using CPS_NoneDisplay.Data;
 using RadioStub;
 
@@ -12,7 +11,7 @@ namespace CPS_NoneDisplay.Tests
     {
         readonly Cable cable = new Cable();
         public readonly Radio Radio;
-        public readonly MySerialPort Port = new MySerialPort();
+        MySerialPort port;
 
         public Bench(string model, int band)
         {
@@ -29,15 +28,9 @@ namespace CPS_NoneDisplay.Tests
             {
                 Radio.Start();
             }
-            Port.PortName = cable.ProgramEnd;
-            Port.BaudRate = 9600;
-            Port.DataBits = 8;
-            Port.Parity = Parity.None;
-            Port.StopBits = StopBits.One;
-            Port.DtrEnable = true;
-            Port.RtsEnable = true;
-            Port.Open();
-            return new WriFreq(Port, data, dir);
+            port = FormMain.ConfigPort(cable.ProgramEnd);
+            port.Open();
+            return new WriFreq(port, data, dir);
         }
 
         public void Put(int addr, params byte[] bytes)
@@ -54,9 +47,9 @@ namespace CPS_NoneDisplay.Tests
 
         public void Dispose()
         {
-            if (Port.IsOpen)
+            if (port != null && port.IsOpen)
             {
-                Port.Close();
+                port.Close();
             }
             if (Radio != null)
             {
