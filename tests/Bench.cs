@@ -10,23 +10,23 @@ namespace CPS_NoneDisplay.Tests
     sealed class Bench : IDisposable
     {
         readonly Cable cable = new Cable();
-        public readonly Radio Radio;
+        readonly Radio radio;
         MySerialPort port;
 
         public Bench(string model, int band)
         {
             if (model != null)
             {
-                Radio = new Radio(cable.RadioEnd, model, band);
+                radio = new Radio(cable.RadioEnd, model, band);
             }
         }
 
         /// <summary>Starts the radio, opens the port as the main window does and makes the session.</summary>
         public WriFreq Session(DataApplication data, WRIFREQ_DIR dir)
         {
-            if (Radio != null)
+            if (radio != null)
             {
-                Radio.Start();
+                radio.Start();
             }
             port = FormMain.ConfigPort(cable.ProgramEnd);
             port.Open();
@@ -35,13 +35,13 @@ namespace CPS_NoneDisplay.Tests
 
         public void Put(int addr, params byte[] bytes)
         {
-            bytes.CopyTo(Radio.Memory, addr);
+            bytes.CopyTo(radio.Memory, addr);
         }
 
         public byte[] Get(int addr, int count)
         {
             byte[] bytes = new byte[count];
-            Array.Copy(Radio.Memory, addr, bytes, 0, count);
+            Array.Copy(radio.Memory, addr, bytes, 0, count);
             return bytes;
         }
 
@@ -51,9 +51,9 @@ namespace CPS_NoneDisplay.Tests
             {
                 port.Close();
             }
-            if (Radio != null)
+            if (radio != null)
             {
-                Radio.Stop();
+                radio.Stop();
             }
             cable.Dispose();
         }

@@ -137,7 +137,7 @@ namespace RadioStub
                     Version.CopyTo(reply, 12);
                     // WriFreq takes the leading 0x24 on its own before it waits for the other 15
                     // bytes, so it goes first, as the first byte on a wire arrives before the rest.
-                    Send(0x24);
+                    port.Write(reply, 0, 1);
                     Thread.Sleep(20);
                     port.Write(reply, 1, 15);
                 }
