@@ -244,6 +244,11 @@ namespace CPS_NoneDisplay.Data
             {
                 return RESULT_STATE.ILLEGAL_DATA;
             }
+            // 会话结束，停止重试定时器
+            finally
+            {
+                timer.Stop();
+            }
         }
 
 
@@ -320,6 +325,11 @@ namespace CPS_NoneDisplay.Data
             {
                 return RESULT_STATE.ILLEGAL_DATA;
             }
+            // 会话结束，停止重试定时器
+            finally
+            {
+                timer.Stop();
+            }
         }
 
         /// <summary>
@@ -366,15 +376,18 @@ namespace CPS_NoneDisplay.Data
                             // 27 or more bytes means the cable echoed the 12-byte command back
                             // before the reply. The reply's fields then sit after the echo, so the
                             // command lengths are stored and later code adds them as offsets into
-                            // every reply.
-                            if (sp.BytesToRead >= 0x1b)
+                            // every reply. The echo's leading 0x24 was taken above, so CONNECT
+                            // sits at 3 to 9 and the reply's 0x24 and length at 11 and 12. The
+                            // count is taken once, so both lengths are judged on the same bytes.
+                            int received = sp.BytesToRead;
+                            if (received >= 0x1b)
                             {
                                 sp.Read(bufForReceiveData, 0, sp.BytesToRead);
-                                if (bufForReceiveData[4] == 0x43 && bufForReceiveData[5] == 0x4f
-                                    && bufForReceiveData[6] == 0x4e && bufForReceiveData[7] == 0x4e
-                                    && bufForReceiveData[8] == 0x45 && bufForReceiveData[9] == 0x43
-                                    && bufForReceiveData[10] == 0x54 && bufForReceiveData[handshake.Length] == 0x14
-                                    && bufForReceiveData[handshake.Length + 1] == 0x0e)
+                                if (bufForReceiveData[3] == 0x43 && bufForReceiveData[4] == 0x4f
+                                    && bufForReceiveData[5] == 0x4e && bufForReceiveData[6] == 0x4e
+                                    && bufForReceiveData[7] == 0x45 && bufForReceiveData[8] == 0x43
+                                    && bufForReceiveData[9] == 0x54 && bufForReceiveData[handshake.Length - 1] == 0x24
+                                    && bufForReceiveData[handshake.Length] == 0x0e)
                                 {
                                     handshake_cmd_len = handshake.Length;
                                     read_cmd_total_len = read_cmd.Length;
@@ -393,7 +406,7 @@ namespace CPS_NoneDisplay.Data
                                 }
                             }
                             // 如果是单线 就不接收后面内容
-                            else if (sp.BytesToRead >= 0x0f)
+                            else if (received >= 0x0f)
                             {
                                 sp.Read(bufForReceiveData, 0, sp.BytesToRead);
                                 if (bufForReceiveData[0] == 0x0e)
@@ -544,12 +557,10 @@ namespace CPS_NoneDisplay.Data
                             asciiEncoding = new System.Text.ASCIIEncoding();
                             byte[] buffer = new byte[6];
                             bool flag = false;
-                            // Copies six bytes only when there is no echo (handshake_cmd_len is
-                            // 0): reply bytes 11 to 16 go into buffer[0..5]. With an echo the
-                            // start index is already past 9, so the version string stays empty.
-                            for (int i = handshake_cmd_len + 0x03; i < 0x09; i++)
+                            // Copies reply bytes 11 to 16, after any echo, into buffer[0..5].
+                            for (int i = 0x03; i < 0x09; i++)
                             {
-                                buffer[i - 0x03] = bufForReceiveData[i + 0x08];
+                                buffer[i - 0x03] = bufForReceiveData[handshake_cmd_len + i + 0x08];
                             }
                             explainRadioVersion(buffer);
                             if (radioinfo1 == 1)
@@ -594,8 +605,9 @@ namespace CPS_NoneDisplay.Data
                                 {
                                     setRadioInfo2(bufForReceiveData, appData.dataRadioInfo);
                                     // setRadioInfo2 sets FreqBand to 1 when byte 9 of the reply
-                                    // differs from the band stored in the data being written. A
-                                    // write to a radio of another band is refused here.
+                                    // (after any echo) differs from the band stored in the data
+                                    // being written. A write to a radio of another band is
+                                    // refused here.
                                     if (FreqBand == 1)
                                     {
                                         //频段不符
@@ -664,14 +676,15 @@ namespace CPS_NoneDisplay.Data
                             break;
                         case STATE.STATE_Q75_HANDSHAKE2: //等待启动指令应答
                             // 8 or more bytes is the echoed 7-byte command plus the reply. A
-                            // single byte of 0x06 is the reply without an echo.
-                            if (sp.BytesToRead >= 0x08)
+                            // single byte of 0x06 is the reply without an echo. The count is
+                            // taken once, as in STATE_HANDSHAKE2.
+                            int receivedQ75 = sp.BytesToRead;
+                            if (receivedQ75 >= 0x08)
                             {
                                 sp.Read(bufForReceiveData, 0, sp.BytesToRead);
                                 if (bufForReceiveData[0] == 0x50 && bufForReceiveData[1] == 0x52 && bufForReceiveData[2] == 0x58
                                     && bufForReceiveData[3] == 0x55 && bufForReceiveData[4] == 0x52 && bufForReceiveData[5] == 0x41
-                                    && bufForReceiveData[6] == 0x4d && bufForReceiveData[handshakeQ75.Length] == 0x14
-                                    && bufForReceiveData[handshakeQ75.Length + 1] == 0x0e)
+                                    && bufForReceiveData[6] == 0x4d && bufForReceiveData[handshakeQ75.Length] == 0x06)
                                 {
                                     handshakeQ75_cmd_len = handshakeQ75.Length;
                                     readQ75_cmd_total_len = readQ75_cmd.Length;
@@ -695,7 +708,7 @@ namespace CPS_NoneDisplay.Data
                                 }
                             }
                             // 如果是单线 就不接收后面内容
-                            else if (sp.BytesToRead >= 0x01)
+                            else if (receivedQ75 >= 0x01)
                             {
                                 sp.Read(bufForReceiveData, 0, sp.BytesToRead);
                                 if (bufForReceiveData[0] == 0x06)
@@ -730,10 +743,10 @@ namespace CPS_NoneDisplay.Data
                             timer.Start();
                             break;
                         case STATE.STATE_Q75_HANDSHAKE4:
-                            // Requires exactly 8 pending bytes, and marks the radio as model 2. If
-                            // more or fewer bytes are waiting, the state waits until the timer
-                            // retries.
-                            if (sp.BytesToRead == 0x08)
+                            // Requires exactly 8 pending bytes after any echo, and marks the radio
+                            // as model 2. If more or fewer bytes are waiting, the state waits until
+                            // the timer retries.
+                            if (sp.BytesToRead == 0x08 + writeQ75_radio_len)
                             {
                                 bufForData.dataRadioInfo.Model = 2;
                                 sp.Read(bufForReceiveData, 0, sp.BytesToRead);
@@ -767,8 +780,8 @@ namespace CPS_NoneDisplay.Data
                             timer.Start();
                             break;
                         case STATE.STATE_Q75_HANDSHAKE8:
-                            // Exactly 20 bytes: the 4-byte command plus 16 data bytes.
-                            if (sp.BytesToRead == 0x14)
+                            // Exactly 20 bytes after any echo: the 4-byte command plus 16 data bytes.
+                            if (sp.BytesToRead == 0x14 + readQ75_cmd_total_len)
                             {
                                 sp.Read(bufForReceiveData, 0, sp.BytesToRead);
                                 state = STATE.STATE_Q75_HANDSHAKE9;
@@ -926,10 +939,9 @@ namespace CPS_NoneDisplay.Data
                                     int m4_len = asciiBytes4.Length;
                                     if (num_err == 0)
                                     {
-                                        // The loop runs over the length of the embedded text. Text
-                                        // longer than eight bytes indexes past the 8-byte names
-                                        // and throws, which the caller reports as ILLEGAL_DATA.
-                                        for (int i = 0; i < asciiBytes5.Length; i++)
+                                        // The loop runs over the length of the embedded text, up
+                                        // to the eight bytes of a name.
+                                        for (int i = 0; i < Math.Min(asciiBytes5.Length, m1_len); i++)
                                         {
                                             if (asciiBytes1[i] == asciiBytes5[i])
                                             {
@@ -942,7 +954,7 @@ namespace CPS_NoneDisplay.Data
                                     }
                                     if (num_err == 1)
                                     {
-                                        for (int i = 0; i < asciiBytes5.Length; i++)
+                                        for (int i = 0; i < Math.Min(asciiBytes5.Length, m2_len); i++)
                                         {
                                             if (asciiBytes2[i] == asciiBytes5[i])
                                             {
@@ -955,7 +967,7 @@ namespace CPS_NoneDisplay.Data
                                     }
                                     if (num_err == 2)
                                     {
-                                        for (int i = 0; i < asciiBytes5.Length; i++)
+                                        for (int i = 0; i < Math.Min(asciiBytes5.Length, m3_len); i++)
                                         {
                                             if (asciiBytes3[i] == asciiBytes5[i])
                                             {
@@ -1106,7 +1118,7 @@ namespace CPS_NoneDisplay.Data
                         case STATE.STATE_READR3:
                             int num_err = 0;
                             // Classifies the embedded information into Emb using the same rule as
-                            // readInfo1. Text longer than eight bytes throws here too.
+                            // readInfo1, up to the eight bytes of a name here too.
                             int read_radio_start = read_cmd_total_len + 3;
                             int read_radio_finish = read_radio_start + 8;
                             int model_check_num = 3;
@@ -1129,7 +1141,7 @@ namespace CPS_NoneDisplay.Data
                             int m5_len = asciiBytes5.Length;
                             if (num_err == 0)
                             {
-                                for (int i = 0; i < m5_len ; i++)
+                                for (int i = 0; i < Math.Min(m5_len, m1_len); i++)
                                 {
                                     if (asciiBytes1[i] == asciiBytes5[i])
                                     {
@@ -1142,7 +1154,7 @@ namespace CPS_NoneDisplay.Data
                             }
                             if (num_err == 1)
                             {
-                                for (int i = 0; i < m5_len ; i++)
+                                for (int i = 0; i < Math.Min(m5_len, m2_len); i++)
                                 {
                                     if (asciiBytes2[i] == asciiBytes5[i])
                                     {
@@ -1155,7 +1167,7 @@ namespace CPS_NoneDisplay.Data
                             }
                             if (num_err == 2)
                             {
-                                for (int i = 0; i < m5_len ; i++)
+                                for (int i = 0; i < Math.Min(m5_len, m3_len); i++)
                                 {
                                     if (asciiBytes3[i] == asciiBytes5[i])
                                     {
@@ -1455,16 +1467,16 @@ namespace CPS_NoneDisplay.Data
 
                                 }
 
+                                // The address advances only once the block's full reply is in;
+                                // until then this state waits, as the timer counts down retries.
+                                eepAddr = (ushort)(eepAddr + 16);
+                                readQ75_cmd[1] = (byte)(eepAddr >> 8);
+                                readQ75_cmd[2] = (byte)(eepAddr);
+                                totel++;
+                                state = STATE.STATE_Q75_READ3;
+                                timesForRetry = 5;
+                                flagRetry = false;
                             }
-                            // The address advances even when no full reply arrived in this pass,
-                            // so a slow reply skips that block rather than being waited for.
-                            eepAddr = (ushort)(eepAddr + 16);
-                            readQ75_cmd[1] = (byte)(eepAddr >> 8);
-                            readQ75_cmd[2] = (byte)(eepAddr);
-                            totel++;
-                            state = STATE.STATE_Q75_READ3;
-                            timesForRetry = 5;
-                            flagRetry = false;
                             break;
                         case STATE.STATE_Q75_READ3://写数据
                             System.Threading.Thread.Sleep(10);
@@ -1476,7 +1488,7 @@ namespace CPS_NoneDisplay.Data
                         case STATE.STATE_Q75_READ4://读数据
                             System.Threading.Thread.Sleep(10);
                             sp.Read(bufForReceiveData, 0, sp.BytesToRead);//读取
-                            if (bufForReceiveData[read_finish_cmd_len] == 0x06)
+                            if (bufForReceiveData[read_ok_len] == 0x06)
                             {
                                 // Reads continue through block 0x3F0. After that block the address
                                 // becomes 0x400 and the end command is sent.
@@ -2646,9 +2658,9 @@ namespace CPS_NoneDisplay.Data
         private void explainFreqBand(byte[] data)
         {
             // Only bands 0 to 3 are accepted. Any other value leaves the stored band unchanged.
-            if ((data[9] >= 0) && data[9] < 4)
+            if ((data[handshake_cmd_len + 9] >= 0) && data[handshake_cmd_len + 9] < 4)
             {
-                bufForData.dataRadioInfo.FrequencyBand = data[9];
+                bufForData.dataRadioInfo.FrequencyBand = data[handshake_cmd_len + 9];
             }
         }
         /// <summary>
@@ -2704,7 +2716,7 @@ namespace CPS_NoneDisplay.Data
             try
             {
                 double val = double.Parse(freq);
-                value = (uint)(val * 1000000);
+                value = (uint)Math.Round(val * 1000000);
                 datas[3] = (byte)(value >> 24);
                 datas[2] = (byte)(value >> 16);
                 datas[1] = (byte)(value >> 8);
@@ -2940,7 +2952,7 @@ namespace CPS_NoneDisplay.Data
         private void setRadioInfo2(byte[] buffer,DataRadioInfo data)
         {
             //频段比较，不相等则标记频段不符
-            if (buffer[9] != (byte)data.FrequencyBand)
+            if (buffer[handshake_cmd_len + 9] != (byte)data.FrequencyBand)
             {
                 FreqBand = 1;
             }

@@ -1,7 +1,7 @@
 #!/usr/bin/env bash
 # Starts a virtual serial cable (socat), the stand-in radio on one end and the program on the other,
 # both with the pty modem-line shim preloaded. Stops the cable and the stand-in when the window closes.
-# Usage: stubs/run.sh [MYT-390|MYT-369|Q75] [band]
+# Usage: stubs/run.sh [MYT-390|MYT-369|Q75] [band] [echo]
 set -e
 cd "$(dirname "$0")/.."
 gcc -shared -fPIC -O2 -o stubs/ptymodem.so stubs/ptymodem.c -ldl

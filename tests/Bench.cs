@@ -13,11 +13,13 @@ namespace CPS_NoneDisplay.Tests
         readonly Radio radio;
         MySerialPort port;
 
-        public Bench(string model, int band)
+        public Bench(string model, int band, bool echo = false, int replyDelay = 0)
         {
             if (model != null)
             {
                 radio = new Radio(cable.RadioEnd, model, band);
+                radio.Echo = echo;
+                radio.ReplyDelay = replyDelay;
             }
         }
 

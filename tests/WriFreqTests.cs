@@ -33,10 +33,12 @@ namespace CPS_NoneDisplay.Tests
             return bytes;
         }
 
-        [Fact]
-        public void ReadsTheWholeRadio()
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void ReadsTheWholeRadio(bool echo)
         {
-            using (Bench bench = new Bench("MYT-390", 2))
+            using (Bench bench = new Bench("MYT-390", 2, echo))
             {
                 bench.Put(0x000, Hz(446006250, 446106250));
                 bench.Put(0x008, 0x85, 0x08, 0x23, 0x80, 0xA6, 0x53, 0x42, 0xFF);
@@ -79,10 +81,12 @@ namespace CPS_NoneDisplay.Tests
             }
         }
 
-        [Fact]
-        public void WritesTheWholeRadioAndVerifiesIt()
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void WritesTheWholeRadioAndVerifiesIt(bool echo)
         {
-            using (Bench bench = new Bench("MYT-390", 1))
+            using (Bench bench = new Bench("MYT-390", 1, echo))
             {
                 DataApplication data = new DataApplication();
                 data.dataRadioInfo.FrequencyBand = 1;
@@ -163,10 +167,13 @@ namespace CPS_NoneDisplay.Tests
             }
         }
 
-        [Fact]
-        public void ReadsASecondProtocolRadio()
+        [Theory]
+        [InlineData(false, 0)]
+        [InlineData(true, 0)]
+        [InlineData(false, 50)]
+        public void ReadsASecondProtocolRadio(bool echo, int replyDelay)
         {
-            using (Bench bench = new Bench("Q75", 0))
+            using (Bench bench = new Bench("Q75", 0, echo, replyDelay))
             {
                 // 信道0在0x010：BCD频率，亚音（二进制），配置
                 bench.Put(0x010, 0x50, 0x62, 0x00, 0x44, 0x50, 0x62, 0x00, 0x44,
@@ -195,7 +202,7 @@ namespace CPS_NoneDisplay.Tests
                 Assert.Equal(2, d.dataRadioInfo.Model);
             }
         }
-            [Fact]
+        [Fact]
         public void NothingAnsweringFails()
         {
             using (Bench bench = new Bench(null, 0))

@@ -2,6 +2,7 @@
 // the radio: it plays the radio's side of the two serial protocols as WriFreq reads them, on one end
 // of a virtual cable, over a 1024-byte memory that lives as long as it runs.
 using System;
+using System.Collections.Generic;
 using System.IO.Ports;
 using System.Text;
 using System.Threading;
@@ -16,6 +17,12 @@ namespace RadioStub
         readonly SerialPort port;
         Thread thread;
         volatile bool running;
+        readonly List<byte> heard = new List<byte>();
+
+        /// <summary>Each answer goes out behind the bytes of the command it answers, as on a cable that echoes.</summary>
+        public bool Echo;
+        /// <summary>Milliseconds the second protocol waits before it answers a block read.</summary>
+        public int ReplyDelay;
 
         static readonly byte[] ServiceKey = Encoding.ASCII.GetBytes("XY@16\0");
         static readonly byte[] Version = Encoding.ASCII.GetBytes("V1.0");
@@ -38,6 +45,7 @@ namespace RadioStub
         public static void Main(string[] args)
         {
             Radio radio = new Radio(args[0], args.Length > 1 ? args[1] : "MYT-390", args.Length > 2 ? int.Parse(args[2]) : 0);
+            radio.Echo = args.Length > 3 && args[3] == "echo";
             radio.Start();
             Console.WriteLine("radio stand-in " + radio.model + " on " + args[0]);
             Thread.Sleep(Timeout.Infinite);
@@ -83,7 +91,12 @@ namespace RadioStub
             {
                 try
                 {
-                    return (byte)port.ReadByte();
+                    byte b = (byte)port.ReadByte();
+                    if (Echo)
+                    {
+                        heard.Add(b);
+                    }
+                    return b;
                 }
                 catch (TimeoutException)
                 {
@@ -94,7 +107,16 @@ namespace RadioStub
 
         void Send(params byte[] data)
         {
+            data = Echoed(data);
             port.Write(data, 0, data.Length);
+        }
+
+        byte[] Echoed(byte[] data)
+        {
+            heard.AddRange(data);
+            data = heard.ToArray();
+            heard.Clear();
+            return data;
         }
 
         static bool Same(byte[] a, int offset, byte[] b, int bOffset, int count)
@@ -135,11 +157,12 @@ namespace RadioStub
                     reply[10] = band;
                     reply[11] = 0x00;
                     Version.CopyTo(reply, 12);
-                    // WriFreq takes the leading 0x24 on its own before it waits for the other 15
-                    // bytes, so it goes first, as the first byte on a wire arrives before the rest.
+                    // WriFreq takes the leading 0x24 on its own before it waits for the rest, so
+                    // it goes first, as the first byte on a wire arrives before the rest.
+                    reply = Echoed(reply);
                     port.Write(reply, 0, 1);
                     Thread.Sleep(20);
-                    port.Write(reply, 1, 15);
+                    port.Write(reply, 1, reply.Length - 1);
                 }
                 else if (frame.Length == 8)
                 {
@@ -180,9 +203,15 @@ namespace RadioStub
             {
                 Array.Copy(window, 1, window, 0, 6);
                 window[6] = Next();
+                // 握手之前不回答的字节没有回声
+                heard.Clear();
                 if (Encoding.ASCII.GetString(window) != "PRXURAM")
                 {
                     continue;
+                }
+                if (Echo)
+                {
+                    heard.AddRange(window);
                 }
                 Send(0x06);
                 bool inSession = true;
@@ -208,6 +237,7 @@ namespace RadioStub
                         reply[2] = al;
                         reply[3] = len;
                         Array.Copy(Memory, (ah << 8) | al, reply, 4, len);
+                        Thread.Sleep(ReplyDelay);
                         Send(reply);
                     }
                     else if (cmd == 0x45)
