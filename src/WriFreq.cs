@@ -171,7 +171,7 @@ namespace CPS_NoneDisplay.Data
         /// </summary>
         private byte xorChecksum(byte[] buf, int offset, int len)
         {
-            byte ckSum = (byte)buf[offset];
+            byte ckSum = buf[offset];
             for (int i = (offset + 1); i < (len + 1); i++)
             {
                 ckSum = (byte)(ckSum ^ (buf[i]));
@@ -1359,7 +1359,7 @@ namespace CPS_NoneDisplay.Data
                                     eepAddr = (ushort)(eepAddr + 8);
                                     if (eepAddr == 0x100)
                                     {
-                                        eepAddr = (ushort)0x200;
+                                        eepAddr = 0x200;
                                     }
                                     if (eepAddr == 0x238)
                                     {
@@ -1785,7 +1785,7 @@ namespace CPS_NoneDisplay.Data
                                         eepAddr += 8; totel++;
                                         if (eepAddr == 0x100)
                                         {
-                                            eepAddr = (ushort)0x200;
+                                            eepAddr = 0x200;
                                         }
                                         //初始化dat2
                                         for (int i = 0; i < dat1.Length; i++)
@@ -1949,7 +1949,7 @@ namespace CPS_NoneDisplay.Data
                                     eepAddr = (ushort)(eepAddr + 8);
                                     if (eepAddr == 0x100)
                                     {
-                                        eepAddr = (ushort)0x200;
+                                        eepAddr = 0x200;
                                     }
                                     read_cmd[4] = (byte)(eepAddr >> 8);
                                     read_cmd[5] = (byte)(eepAddr);
@@ -2176,20 +2176,20 @@ namespace CPS_NoneDisplay.Data
             {
                 bufForData.dataChannelInfor[no_ch].TxCtsDcs = caculateCDCSS(ctcss_dcs2);
             }
-            bufForData.dataChannelInfor[no_ch].PowerMode = (int)((cfg & 0x80) >> 7);
-            bufForData.dataChannelInfor[no_ch].BandWide = (int)((cfg & 0x40) >> 6);
-            bufForData.dataChannelInfor[no_ch].ScanAdd = (int)((cfg & 0x20) >> 5);
-            bufForData.dataChannelInfor[no_ch].AutoScan = (int)((cfg & 0x10) >> 4);
-            bufForData.dataChannelInfor[no_ch].OptSignal = (int)((cfg & 0x0c) >> 2);
-            bufForData.dataChannelInfor[no_ch].PttID = (int)((cfg & 0x02) >> 1);
-            bufForData.dataChannelInfor[no_ch].Cepstrum = (int)((cfgHz & 0x80) >> 7);
-            bufForData.dataChannelInfor[no_ch].EscapeNet = (int)((cfgHz & 0x40) >> 6);
-            bufForData.dataChannelInfor[no_ch].BusyLock = (int)((cfgHz & 0x10) >> 4);
-            bufForData.dataChannelInfor[no_ch].SqueryMode = (int)(cfgHz & 0x0f);
-            bufForData.dataChannelInfor[no_ch].Compand = (int)((cfgCDZ & 0x80) >> 7);
-            bufForData.dataChannelInfor[no_ch].Scram = (int)((cfgCDZ & 0x40) >> 6);
-            bufForData.dataChannelInfor[no_ch].JmpFreq = (int)(cfg & 0x01);
-            bufForData.dataChannelInfor[no_ch].AutoCall = (int)(cfgCDZ & 0x0f);
+            bufForData.dataChannelInfor[no_ch].PowerMode = (cfg & 0x80) >> 7;
+            bufForData.dataChannelInfor[no_ch].BandWide = (cfg & 0x40) >> 6;
+            bufForData.dataChannelInfor[no_ch].ScanAdd = (cfg & 0x20) >> 5;
+            bufForData.dataChannelInfor[no_ch].AutoScan = (cfg & 0x10) >> 4;
+            bufForData.dataChannelInfor[no_ch].OptSignal = (cfg & 0x0c) >> 2;
+            bufForData.dataChannelInfor[no_ch].PttID = (cfg & 0x02) >> 1;
+            bufForData.dataChannelInfor[no_ch].Cepstrum = (cfgHz & 0x80) >> 7;
+            bufForData.dataChannelInfor[no_ch].EscapeNet = (cfgHz & 0x40) >> 6;
+            bufForData.dataChannelInfor[no_ch].BusyLock = (cfgHz & 0x10) >> 4;
+            bufForData.dataChannelInfor[no_ch].SqueryMode = cfgHz & 0x0f;
+            bufForData.dataChannelInfor[no_ch].Compand = (cfgCDZ & 0x80) >> 7;
+            bufForData.dataChannelInfor[no_ch].Scram = (cfgCDZ & 0x40) >> 6;
+            bufForData.dataChannelInfor[no_ch].JmpFreq = cfg & 0x01;
+            bufForData.dataChannelInfor[no_ch].AutoCall = cfgCDZ & 0x0f;
         }
         /// <summary>
         /// Four bytes of little-endian BCD, eight digits, with a dot after the third digit. For
@@ -2263,9 +2263,9 @@ namespace CPS_NoneDisplay.Data
             // the bit.
             if ((cfgCDZ & 0x01) != 0) temp[0] = 0; else temp[0] = 1;
             bufForData.dataChannelInfor[no_ch].PowerMode = temp[0];
-            bufForData.dataChannelInfor[no_ch].BandWide = (int)((cfg_cfgHz & 0x08) >> 3);
-            bufForData.dataChannelInfor[no_ch].BusyLock = (int)((cfg_cfgHz & 0x30) >> 4);
-            bufForData.dataChannelInfor[no_ch].JmpFreq = (int)((cfgCDZ & 0x10) >> 4);
+            bufForData.dataChannelInfor[no_ch].BandWide = (cfg_cfgHz & 0x08) >> 3;
+            bufForData.dataChannelInfor[no_ch].BusyLock = (cfg_cfgHz & 0x30) >> 4;
+            bufForData.dataChannelInfor[no_ch].JmpFreq = (cfgCDZ & 0x10) >> 4;
         }
         private SUBAUDIO_TYPE getTypeOfSubaudio_Q75(byte dat)
         {
@@ -2356,16 +2356,16 @@ namespace CPS_NoneDisplay.Data
         {
             bufForData.dataSysInfor.Sql = dat[4];
 
-            bufForData.dataSysInfor.VoxDelay = (int)((dat[0x05] & 0xf0) >> 4);
+            bufForData.dataSysInfor.VoxDelay = (dat[0x05] & 0xf0) >> 4;
 
-            bufForData.dataSysInfor.VoxLv = (int)(dat[0x05] & 0x0f);
+            bufForData.dataSysInfor.VoxLv = dat[0x05] & 0x0f;
 
-            bufForData.dataSysInfor.Beep = (int)((dat[0x06] & 0x10) >> 4);
+            bufForData.dataSysInfor.Beep = (dat[0x06] & 0x10) >> 4;
         }
         private void eepAddr120_Q75(byte[] dat)
         {
-            bufForData.dataSysInfor.Voice = (int)((dat[15] & 0x0c) >> 2);
-            bufForData.dataSysInfor.Save = (int)(dat[15] & 0x01);
+            bufForData.dataSysInfor.Voice = (dat[15] & 0x0c) >> 2;
+            bufForData.dataSysInfor.Save = dat[15] & 0x01;
         }
         /// <summary>
         /// Channel i is bit (i % 8) of dat[i / 8]. A set bit means the channel is excluded from
@@ -2405,7 +2405,7 @@ namespace CPS_NoneDisplay.Data
             bufForData.dataSysInfor.VoxLv = data[(5)];
             // The radio stores the VOX delay one higher than the UI index; loadSystemData1 adds
             // the 1 back.
-            bufForData.dataSysInfor.VoxDelay = (int)(data[(6)]) - 1;
+            bufForData.dataSysInfor.VoxDelay = data[(6)] - 1;
             bufForData.dataSysInfor.Save = data[(7)];
         }
 
@@ -2419,11 +2419,11 @@ namespace CPS_NoneDisplay.Data
         private void explainSystemData2(byte[] data)
         {
 
-            bufForData.dataSysInfor.Beep = (int)((data[0] & 0x80) >> 7);
-            bufForData.dataSysInfor.Voice = (int)((data[0] & 0x60) >> 5);
-            bufForData.dataSysInfor.Tail = (int)(data[0] & 0x07);
+            bufForData.dataSysInfor.Beep = (data[0] & 0x80) >> 7;
+            bufForData.dataSysInfor.Voice = (data[0] & 0x60) >> 5;
+            bufForData.dataSysInfor.Tail = data[0] & 0x07;
 
-            bufForData.dataSysInfor.Jmp = (int)data[1] & 0x03;
+            bufForData.dataSysInfor.Jmp = data[1] & 0x03;
 
 
         }
@@ -2433,8 +2433,8 @@ namespace CPS_NoneDisplay.Data
         /// <param name="data"></param>
         private void explainSystemData3(byte[] data)
         {
-            bufForData.dataSysInfor.Scanmode = (int)(data[0]);
-            bufForData.dataSysInfor.PriorCh = (int)(data[1]);
+            bufForData.dataSysInfor.Scanmode = data[0];
+            bufForData.dataSysInfor.PriorCh = data[1];
         }
         /// <summary>
         /// PF按键短按/长按功能
@@ -2442,12 +2442,12 @@ namespace CPS_NoneDisplay.Data
         /// <param name="data"></param>
         private void explainSystemData4(byte[] data)
         {
-            bufForData.dataSysInfor.PF1Short = (int)(data[0]);
-            bufForData.dataSysInfor.PF1Long = (int)(data[1]);
-            bufForData.dataSysInfor.PF2Short = (int)(data[2]);
-            bufForData.dataSysInfor.PF2Long = (int)(data[3]);
-            bufForData.dataSysInfor.PF3Short = (int)(data[4]);
-            bufForData.dataSysInfor.PF3Long = (int)(data[5]);
+            bufForData.dataSysInfor.PF1Short = data[0];
+            bufForData.dataSysInfor.PF1Long = data[1];
+            bufForData.dataSysInfor.PF2Short = data[2];
+            bufForData.dataSysInfor.PF2Long = data[3];
+            bufForData.dataSysInfor.PF3Short = data[4];
+            bufForData.dataSysInfor.PF3Long = data[5];
         }
         /// <summary>
         /// The password is up to six ASCII bytes and ends at the first zero byte. Byte 6 holds the
@@ -2486,17 +2486,17 @@ namespace CPS_NoneDisplay.Data
         private void explainDTMFData1(byte[] data)
         {
             // These offsets (1, 5, 1, 1) are the inverse of the ones added in loadDTMFData1.
-            bufForData.dataDtmf.SpeedSendDtmf = (int)(data[0 + 0]) - 1;
-            bufForData.dataDtmf.DtmfPreloadTime = (int)(data[1 + 0]) - 5;
-            bufForData.dataDtmf.FirstWordTime = (int)(data[2 + 0]) - 1;
-            bufForData.dataDtmf.FirstWordDelayTime = (int)(data[3 + 0]) - 1;
-            bufForData.dataDtmf.SideTone = (int)((data[4 + 0] & 0x80) >> 7);
+            bufForData.dataDtmf.SpeedSendDtmf = data[0 + 0] - 1;
+            bufForData.dataDtmf.DtmfPreloadTime = data[1 + 0] - 5;
+            bufForData.dataDtmf.FirstWordTime = data[2 + 0] - 1;
+            bufForData.dataDtmf.FirstWordDelayTime = data[3 + 0] - 1;
+            bufForData.dataDtmf.SideTone = (data[4 + 0] & 0x80) >> 7;
 
-            bufForData.dataDtmf.RemoteKillType = (int)((data[4 + 0] & 0x40) >> 6);
-            bufForData.dataDtmf.AutoResponse = (int)((data[4 + 0] & 0x30) >> 4);
+            bufForData.dataDtmf.RemoteKillType = (data[4 + 0] & 0x40) >> 6;
+            bufForData.dataDtmf.AutoResponse = (data[4 + 0] & 0x30) >> 4;
 
-            bufForData.dataDtmf.CallGroupWord = (int)(data[5 + 0]);
-            bufForData.dataDtmf.AutoResetTime = (int)(data[6 + 0]);
+            bufForData.dataDtmf.CallGroupWord = data[5 + 0];
+            bufForData.dataDtmf.AutoResetTime = data[6 + 0];
         }
         /// <summary>
         /// The first byte of data1 is the number of digits. Up to 7 digits fit in data1[1..7], and
@@ -2514,11 +2514,11 @@ namespace CPS_NoneDisplay.Data
                     int i = 1;
                     for (; i < 8; i++)
                     {
-                        str += TABLE_DTMF_WORD[(int)data1[i]];
+                        str += TABLE_DTMF_WORD[data1[i]];
                     }
                     for (i = 0; i < ((imax + 1) - 8); i++)
                     {
-                        str += TABLE_DTMF_WORD[(int)data2[i]];
+                        str += TABLE_DTMF_WORD[data2[i]];
                     }
                 }
                 else if (imax > 0)
@@ -2526,7 +2526,7 @@ namespace CPS_NoneDisplay.Data
                     int i = 1;
                     for (; i < (imax + 1); i++)
                     {
-                        str += TABLE_DTMF_WORD[(int)data1[i]];
+                        str += TABLE_DTMF_WORD[data1[i]];
                     }
                 }
                 else
@@ -2559,7 +2559,7 @@ namespace CPS_NoneDisplay.Data
                     else
                     {
                         str +=
-                            TABLE_DTMF_WORD[(int)data1[i]];
+                            TABLE_DTMF_WORD[data1[i]];
                     }
                 }
                 for (int i = 0; i < 0x08; i++)
@@ -2571,7 +2571,7 @@ namespace CPS_NoneDisplay.Data
                     else
                     {
                         str +=
-                            TABLE_DTMF_WORD[(int)data2[i]];
+                            TABLE_DTMF_WORD[data2[i]];
                     }
                 }
             }
@@ -2749,12 +2749,12 @@ namespace CPS_NoneDisplay.Data
                 int value = (a1 << 8) | (a2 << 4) | (a3);
                 if ('N' == strDat[4])
                 {
-                    dat[1] = (byte)(((byte)(value >> 8)) | 0x80);
+                    dat[1] = (byte)((value >> 8) | 0x80);
                     dat[0] = (byte)(value);
                 }
                 else
                 {
-                    dat[1] = (byte)(((byte)(value >> 8)) | 0xC0);
+                    dat[1] = (byte)((value >> 8) | 0xC0);
                     dat[0] = (byte)(value);
                 }
             }
@@ -2881,19 +2881,19 @@ namespace CPS_NoneDisplay.Data
             {
                 if ((tBuffer[i] >= 0x30) && (tBuffer[i] <= 0x39))
                 {
-                    dataT1[i + 1] = (byte)(tBuffer[i] - (byte)0x30);
+                    dataT1[i + 1] = (byte)(tBuffer[i] - 0x30);
                 }
                 else if ((tBuffer[i] >= 0x41) && (tBuffer[i] <= 0x44))
                 {
-                    dataT1[i + 1] = (byte)(tBuffer[i] - (byte)0x37);
+                    dataT1[i + 1] = (byte)(tBuffer[i] - 0x37);
                 }
                 else if (tBuffer[i] == 0x2a)
                 {
-                    dataT1[i + 1] = (byte)(14);
+                    dataT1[i + 1] = 14;
                 }
                 else if (tBuffer[i] == 0x23)
                 {
-                    dataT1[i + 1] = (byte)(15);
+                    dataT1[i + 1] = 15;
                 }
             }
             return dataT1;
@@ -2911,11 +2911,11 @@ namespace CPS_NoneDisplay.Data
             {
                 if ((tBuffer[i] >= 0x30) && (tBuffer[i] <= 0x39))
                 {
-                    dataT[i] = (byte)(tBuffer[i] - (byte)0x30);
+                    dataT[i] = (byte)(tBuffer[i] - 0x30);
                 }
                 else
                 {
-                    dataT[i] = (byte)(tBuffer[i] - (byte)0x37);
+                    dataT[i] = (byte)(tBuffer[i] - 0x37);
                 }
             }
             return dataT;
