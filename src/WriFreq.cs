@@ -401,7 +401,6 @@ namespace CPS_NoneDisplay.Data
                                 }
                                 else
                                 {
-                                    string str = ToHexString(bufForReceiveData);
                                     System.Windows.Forms.MessageBox.Show("握手失败");
                                 }
                             }
@@ -423,7 +422,6 @@ namespace CPS_NoneDisplay.Data
                                 }
                                 else
                                 {
-                                    string str = ToHexString(bufForReceiveData);
                                     System.Windows.Forms.MessageBox.Show("握手失败");
                                 }
 
@@ -435,7 +433,6 @@ namespace CPS_NoneDisplay.Data
                             wF1 = new WriFreq1(sP, dataApp.dataRadioInfo, WRIFREQ_DIR.DIR_READ);
                             int count1 = 0;
                             int finish_flag_error_num = 2;
-                            System.Text.ASCIIEncoding asciiEncoding = new System.Text.ASCIIEncoding();
                             string m1 = "MYT-390";
                             string m2 = "MYT-369";
                             string m3 = "MYT-390S";
@@ -554,9 +551,8 @@ namespace CPS_NoneDisplay.Data
                             }
                             break;
                         case STATE.STATE_HANDSHAKE4:	//检查软件版本号、频段								
-                            asciiEncoding = new System.Text.ASCIIEncoding();
+                            System.Text.ASCIIEncoding asciiEncoding = new System.Text.ASCIIEncoding();
                             byte[] buffer = new byte[6];
-                            bool flag = false;
                             // Copies reply bytes 11 to 16, after any echo, into buffer[0..5].
                             for (int i = 0x03; i < 0x09; i++)
                             {
@@ -658,7 +654,6 @@ namespace CPS_NoneDisplay.Data
                                     // A wrong password stops the session and returns ILLEAGE_PWD.
                                     // It does not retry with another key.
                                     FormPassword pwdForm = new FormPassword(bufForData.dataSysInfor);
-                                    string str2 = ToHexString(bufForReceiveData);
                                     System.Windows.Forms.MessageBox.Show("读频密码对比失败");
                                     flagTransmitting = false;
                                     return RESULT_STATE.ILLEAGE_PWD;
@@ -703,7 +698,6 @@ namespace CPS_NoneDisplay.Data
                                 }
                                 else
                                 {
-                                    string str = ToHexString(bufForReceiveData);
                                     System.Windows.Forms.MessageBox.Show("握手失败");
                                 }
                             }
@@ -730,7 +724,6 @@ namespace CPS_NoneDisplay.Data
                                 }
                                 else
                                 {
-                                    string str = ToHexString(bufForReceiveData);
                                     System.Windows.Forms.MessageBox.Show("握手失败");
                                 }
 
@@ -820,8 +813,6 @@ namespace CPS_NoneDisplay.Data
         {
             byte[] buffer = new byte[8];
             byte[] buffer2 = new byte[8];
-            byte[] buffer3 = new byte[8];
-            byte[] buffer4 = new byte[8];
             
             while (flagTransmitting)
             {
@@ -919,7 +910,6 @@ namespace CPS_NoneDisplay.Data
                                 {
                                     int num_err = 0;
                                     int model_check_num = 3;
-                                    System.Text.ASCIIEncoding asciiEncoding = new System.Text.ASCIIEncoding();
                                     string m1 = "";
                                     string m2 = "CCTX-11\0";
                                     string m3 = "CCTX-618";
@@ -936,7 +926,6 @@ namespace CPS_NoneDisplay.Data
                                     int m1_len = asciiBytes1.Length;
                                     int m2_len = asciiBytes2.Length;
                                     int m3_len = asciiBytes3.Length;
-                                    int m4_len = asciiBytes4.Length;
                                     if (num_err == 0)
                                     {
                                         // The loop runs over the length of the embedded text, up
@@ -1004,7 +993,6 @@ namespace CPS_NoneDisplay.Data
                                 }
                                 else
                                 {
-                                    string str = ToHexString(bufForReceiveData);
                                     System.Windows.Forms.MessageBox.Show("发送结束读频指令失败");
                                 }
                             }
@@ -1023,12 +1011,7 @@ namespace CPS_NoneDisplay.Data
         {
             byte[] buffer = new byte[8];
             byte[] buffer2 = new byte[8];
-            byte[] buffer3 = new byte[8];
-            byte[] buffer4 = new byte[8];
             byte[] bufferQ1 = new byte[16];
-            byte[] bufferQ2 = new byte[16];
-            byte[] bufferQ3 = new byte[16];
-            byte[] bufferQ4 = new byte[16];
             // `flagReadProtocol` is true only after Timer_Elapsed switched to the Q75 handshake,
             // so the read follows whichever protocol answered.
             if (!flagReadProtocol)
@@ -1119,12 +1102,8 @@ namespace CPS_NoneDisplay.Data
                             int num_err = 0;
                             // Classifies the embedded information into Emb using the same rule as
                             // readInfo1, up to the eight bytes of a name here too.
-                            int read_radio_start = read_cmd_total_len + 3;
-                            int read_radio_finish = read_radio_start + 8;
                             int model_check_num = 3;
 
-                            System.Text.ASCIIEncoding asciiEncoding = new System.Text.ASCIIEncoding();
-                            string m1 = "";
                             string m2 = "CCTX-11\0";
                             string m3 = "CCTX-618";
                             string m4 = "MYT-390\0";
@@ -1132,12 +1111,10 @@ namespace CPS_NoneDisplay.Data
                             byte[] asciiBytes1 = System.Text.Encoding.ASCII.GetBytes(m2);
                             byte[] asciiBytes2 = System.Text.Encoding.ASCII.GetBytes(m3);
                             byte[] asciiBytes3 = System.Text.Encoding.ASCII.GetBytes(m4);
-                            byte[] asciiBytes4 = System.Text.Encoding.ASCII.GetBytes(m1);
                             byte[] asciiBytes5 = System.Text.Encoding.ASCII.GetBytes(bufForData.dataRadioInfo.Embeddedinformation);
                             int m1_len = asciiBytes1.Length;
                             int m2_len = asciiBytes2.Length;
                             int m3_len = asciiBytes3.Length;
-                            int m4_len = asciiBytes4.Length;
                             int m5_len = asciiBytes5.Length;
                             if (num_err == 0)
                             {
@@ -1398,7 +1375,6 @@ namespace CPS_NoneDisplay.Data
                                 }
                                 else
                                 {
-                                    string str = ToHexString(bufForReceiveData);
                                     System.Windows.Forms.MessageBox.Show("发送结束读频指令失败");
                                 }
                             }
@@ -1623,7 +1599,6 @@ namespace CPS_NoneDisplay.Data
                                 }
                                 else
                                 {
-                                    string str = ToHexString(bufForReceiveData);
                                     System.Windows.Forms.MessageBox.Show("发送结束写频指令失败");
                                     state = STATE.STATE_WRITE4;
                                 }
@@ -1662,8 +1637,7 @@ namespace CPS_NoneDisplay.Data
                                 if ((eepAddr & 0x08) == 0x08)
                                 {
                                     //设置CTCSS/CDCSS
-                                    byte[] temp = new byte[2];
-                                    temp = caculateSubAudio(
+                                    byte[] temp = caculateSubAudio(
                                         appData.dataChannelInfor[numOfChannel].RxCtsDcs);
                                     dat2[(0+4+3)] = temp[0];
                                     dat2[(1+4+3)] = temp[1];
@@ -1845,7 +1819,6 @@ namespace CPS_NoneDisplay.Data
                                     }
                                     else
                                     {
-                                        string str = ToHexString(bufForReceiveData);
                                         System.Windows.Forms.MessageBox.Show("发送结束写频指令失败");
                                         state = STATE.STATE_WRITE4;
                                     }
@@ -1883,14 +1856,6 @@ namespace CPS_NoneDisplay.Data
             eepAddr1 = 0x3E0;
             eepAddr = 0x000;
             byte[] buffer = new byte[8];
-            byte[] buffer2 = new byte[8];
-            byte[] buffer3 = new byte[8];
-            byte[] buffer4 = new byte[8];
-
-            byte[] bufferQ1 = new byte[16];
-            byte[] bufferQ2 = new byte[16];
-            byte[] bufferQ3 = new byte[16];
-            byte[] bufferQ4 = new byte[16];
 
             while (flagTransmitting)
             {
@@ -1989,12 +1954,10 @@ namespace CPS_NoneDisplay.Data
                                     
                                     if (checksum1 != checksum2)
                                     {
-                                        string str1 = ToHexString(bufForReceiveData);
                                         System.Windows.Forms.MessageBox.Show("校验失败");
                                     }
                                     else
                                     {
-                                        string str = ToHexString(bufForReceiveData);
                                         System.Windows.Forms.MessageBox.Show("发送结束读频指令失败");
                                     }                                   
                                 }
@@ -2051,13 +2014,8 @@ namespace CPS_NoneDisplay.Data
         /// <param name="dat"></param>
         private void getFreqImf_HexToStr(int no_ch, byte[] dat)
         {
-            var tprostra = new
-            {
-                rx = new byte[4] { dat[0], dat[1], dat[2], dat[3] },
-                tx = new byte[4] { dat[4], dat[5], dat[6], dat[7] }
-            };
-            byte[] tx = tprostra.tx;
-            byte[] rx = tprostra.rx;
+            byte[] rx = new byte[4] { dat[0], dat[1], dat[2], dat[3] };
+            byte[] tx = new byte[4] { dat[4], dat[5], dat[6], dat[7] };
             bufForData.dataChannelInfor[no_ch].RxFreq = caculateFreq(rx);
             bufForData.dataChannelInfor[no_ch].TxFreq = caculateFreq(tx);
         }
@@ -2146,19 +2104,11 @@ namespace CPS_NoneDisplay.Data
         }
         private void getChannelCFG_HexToStr(int no_ch, byte[] dat)
         {
-            var tprostra = new
-            {
-                ctcss_dcs = new byte[2] { dat[0], dat[1] },
-                ctcss_dcs2 = new byte[2] { dat[2], dat[3] },
-                cfg = dat[4],
-                cfgHz = dat[5],
-                cfgCDZ = dat[6]
-            };
-            byte[] ctcss_dcs = tprostra.ctcss_dcs;
-            byte[] ctcss_dcs2 = tprostra.ctcss_dcs2;
-            byte cfg = tprostra.cfg;
-            byte cfgHz = tprostra.cfgHz;
-            byte cfgCDZ = tprostra.cfgCDZ;
+            byte[] ctcss_dcs = new byte[2] { dat[0], dat[1] };
+            byte[] ctcss_dcs2 = new byte[2] { dat[2], dat[3] };
+            byte cfg = dat[4];
+            byte cfgHz = dat[5];
+            byte cfgCDZ = dat[6];
             //解析
             if (this.getTypeOfSubaudio(ctcss_dcs[1]) == SUBAUDIO_TYPE.CTCSS)
             {
@@ -2200,13 +2150,9 @@ namespace CPS_NoneDisplay.Data
             string str;
             int rsl = 0;
 
-            uint relVal;
-
             for (ushort i = 0; i < 0x04; i++)
             {
-               
-                relVal = (uint)(rsl * 100 + ((buffer[(0x04 - i - 1)] >> 4) & 0x0f) * 10 + (buffer[(0x04 - i - 1)] & 0x0f));
-                rsl = (int)relVal;
+                rsl = rsl * 100 + ((buffer[(0x04 - i - 1)] >> 4) & 0x0f) * 10 + (buffer[(0x04 - i - 1)] & 0x0f);
             }
             try
             {
@@ -2221,23 +2167,13 @@ namespace CPS_NoneDisplay.Data
         }
         private void getFreqImf_HexToStr_Q75(int no_ch, byte[] dat)
         {
-            var tprostra = new
-            {
-                rx = new byte[4] { dat[0], dat[1], dat[2], dat[3] },
-                tx = new byte[4] { dat[4], dat[5], dat[6], dat[7] },
-                ctcss_dcs = new byte[2] { dat[8], dat[9] },
-                ctcss_dcs2 = new byte[2] { dat[0x0a], dat[0x0b] },
-                cfg_cfgHz = dat[0x0c],
-                cfgCDZ = dat[0x0d],
-                icon_offset = dat[0x0e]
-            };
-            byte[] tx = tprostra.tx;
-            byte[] rx = tprostra.rx;
-            byte[] ctcss_dcs = tprostra.ctcss_dcs;
-            byte[] ctcss_dcs2 = tprostra.ctcss_dcs2;
-            byte cfg_cfgHz = tprostra.cfg_cfgHz;
-            byte cfgCDZ = tprostra.cfgCDZ;
-            byte icon_offset = tprostra.icon_offset;
+            byte[] rx = new byte[4] { dat[0], dat[1], dat[2], dat[3] };
+            byte[] tx = new byte[4] { dat[4], dat[5], dat[6], dat[7] };
+            byte[] ctcss_dcs = new byte[2] { dat[8], dat[9] };
+            byte[] ctcss_dcs2 = new byte[2] { dat[0x0a], dat[0x0b] };
+            byte cfg_cfgHz = dat[0x0c];
+            byte cfgCDZ = dat[0x0d];
+            byte icon_offset = dat[0x0e];
             bufForData.dataChannelInfor[no_ch].RxFreq = this.caculateFreq_Q75(rx);
             bufForData.dataChannelInfor[no_ch].TxFreq = this.caculateFreq_Q75(tx);
             //亚音解析
@@ -2257,12 +2193,10 @@ namespace CPS_NoneDisplay.Data
             {
                 bufForData.dataChannelInfor[no_ch].TxCtsDcs = caculateCDCSS_Q75(ctcss_dcs2);
             }
-            byte[] temp = new byte[1];
-            temp[0] = (byte)((cfgCDZ & 0x01));//功率高低
+            //功率高低
             // On this protocol a set bit 0 means low power, so the stored value is the inverse of
             // the bit.
-            if ((cfgCDZ & 0x01) != 0) temp[0] = 0; else temp[0] = 1;
-            bufForData.dataChannelInfor[no_ch].PowerMode = temp[0];
+            bufForData.dataChannelInfor[no_ch].PowerMode = (cfgCDZ & 0x01) != 0 ? 0 : 1;
             bufForData.dataChannelInfor[no_ch].BandWide = (cfg_cfgHz & 0x08) >> 3;
             bufForData.dataChannelInfor[no_ch].BusyLock = (cfg_cfgHz & 0x30) >> 4;
             bufForData.dataChannelInfor[no_ch].JmpFreq = (cfgCDZ & 0x10) >> 4;
@@ -2310,7 +2244,6 @@ namespace CPS_NoneDisplay.Data
         /// </summary>
         private string caculateCDCSS_Q75(byte[] dat)
         {
-            string s;
             bool tBye1 = false;
             if (dat[1] != 0xff && dat[0] != 0xff)
             {
@@ -2322,9 +2255,7 @@ namespace CPS_NoneDisplay.Data
                 int cdcss = 0;
                 cdcss = (((dat[0] >> 4) & 0x0f) * 16 + (dat[0] & 0x0f));
 
-                s = System.Convert.ToString(cdcss, 8);
-
-                d = s.ToString();
+                d = System.Convert.ToString(cdcss, 8);
                 if (d.Length == 2)
                 {
                     d = "D0" + d;
@@ -2612,7 +2543,6 @@ namespace CPS_NoneDisplay.Data
                 }
                 else
                 {
-                    bufferS[i] = 0;
                     bufferS[i] =
                         data2[i - 8];
                 }
@@ -2693,7 +2623,6 @@ namespace CPS_NoneDisplay.Data
                 }
                 else
                 {
-                    bufferS[i] = 0;
                     bufferS[i] =data2[i - 8];
                 }
             }
