@@ -129,7 +129,7 @@ namespace CPS_NoneDisplay.Data
         bool flagRetry = false;
         bool flagReadProtocol = false;
         int timesForRetry = 5;
-        int FreqBand = 0;
+        int freqBandMismatch = 0;
         int jmp = 0;
         public int totel1 = 100;
         public int totel2 = 96;
@@ -571,7 +571,7 @@ namespace CPS_NoneDisplay.Data
                                 }
                                 else
                                 {
-                                    setRadioInfo2(bufForReceiveData, appData.dataRadioInfo);
+                                    checkFreqBand(bufForReceiveData, appData.dataRadioInfo);
                                     sp.Write(checkkey_write, 0, checkkey_write.Length);
                                 }
                             }
@@ -599,12 +599,12 @@ namespace CPS_NoneDisplay.Data
                                 }
                                 else
                                 {
-                                    setRadioInfo2(bufForReceiveData, appData.dataRadioInfo);
-                                    // setRadioInfo2 sets FreqBand to 1 when byte 9 of the reply
-                                    // (after any echo) differs from the band stored in the data
-                                    // being written. A write to a radio of another band is
+                                    checkFreqBand(bufForReceiveData, appData.dataRadioInfo);
+                                    // checkFreqBand sets freqBandMismatch to 1 when byte 9 of the
+                                    // reply (after any echo) differs from the band stored in the
+                                    // data being written. A write to a radio of another band is
                                     // refused here.
-                                    if (FreqBand == 1)
+                                    if (freqBandMismatch == 1)
                                     {
                                         //频段不符
                                         return RESULT_STATE.ILLEAGE_FREDBAND;
@@ -1432,13 +1432,13 @@ namespace CPS_NoneDisplay.Data
                                         bufferQ1[i - readQ75_cmd_total_len] =
                                             bufForReceiveData[i + 4];
                                     }
-                                    byte[] bb = new byte[2];
+                                    byte[] scanBitmap = new byte[2];
                                     // The last two bytes of block 368 hold a bitmap with one bit
                                     // per channel. It is decoded with the current channel count,
                                     // so channels must have been read first.
-                                    bb[0] = bufferQ1[14];
-                                    bb[1] = bufferQ1[15];
-                                    eepAddr170_Q75(numOfChannel, bb);
+                                    scanBitmap[0] = bufferQ1[14];
+                                    scanBitmap[1] = bufferQ1[15];
+                                    eepAddr170_Q75(numOfChannel, scanBitmap);
 
 
                                 }
@@ -2064,12 +2064,12 @@ namespace CPS_NoneDisplay.Data
         /// </summary>
         private string caculateCDCSS(byte[] dat)
         {
-            bool tBye1 = false;
+            bool inverted = false;
             if (dat[1] != 0xff && dat[0] != 0xff)
             {
                 if ((dat[1] & 0xc0) == 0xc0)
                 {
-                    tBye1 = true;
+                    inverted = true;
                 }
                 string d;
                 ushort cdcss = 0;
@@ -2087,7 +2087,7 @@ namespace CPS_NoneDisplay.Data
                 {
                     d = "D" + d;
                 }
-                if (tBye1)
+                if (inverted)
                 {
                     d += "I";
                 }
@@ -2244,12 +2244,12 @@ namespace CPS_NoneDisplay.Data
         /// </summary>
         private string caculateCDCSS_Q75(byte[] dat)
         {
-            bool tBye1 = false;
+            bool inverted = false;
             if (dat[1] != 0xff && dat[0] != 0xff)
             {
                 if ((dat[1] & 0x80) == 0x80)
                 {
-                    tBye1 = true;
+                    inverted = true;
                 }
                 string d;
                 int cdcss = 0;
@@ -2268,7 +2268,7 @@ namespace CPS_NoneDisplay.Data
                 {
                     d = "D" + d;
                 }
-                if (tBye1)
+                if (inverted)
                 {
                     d += "I";
                 }
@@ -2307,9 +2307,9 @@ namespace CPS_NoneDisplay.Data
             
             for (int i = 0; i < no_ch; i++)
             {
-                byte i1 = (byte)(i % 8);
-                byte i2 = (byte)(i / 8);
-                if ((dat[i2] & (0x01 << i1)) != 0)
+                byte bitIndex = (byte)(i % 8);
+                byte byteIndex = (byte)(i / 8);
+                if ((dat[byteIndex] & (0x01 << bitIndex)) != 0)
                 {
                     bufForData.dataChannelInfor[i].ScanAdd = 0;
                 }
@@ -2694,8 +2694,8 @@ namespace CPS_NoneDisplay.Data
             }
             else
             {
-                int lengths = strDat.Length - 2;
-                strDat =strDat.Remove(lengths, 1);
+                int dotIndex = strDat.Length - 2;
+                strDat =strDat.Remove(dotIndex, 1);
                 ushort ctcssValue = ushort.Parse(strDat);
                 byte bit0 = (byte)(ctcssValue % 10);
                 byte bit1 = (byte)((ctcssValue % 100) / 10);
@@ -2878,12 +2878,12 @@ namespace CPS_NoneDisplay.Data
             }
             return buffer;
         }
-        private void setRadioInfo2(byte[] buffer,DataRadioInfo data)
+        private void checkFreqBand(byte[] buffer,DataRadioInfo data)
         {
             //频段比较，不相等则标记频段不符
             if (buffer[handshake_cmd_len + 9] != (byte)data.FrequencyBand)
             {
-                FreqBand = 1;
+                freqBandMismatch = 1;
             }
         }
       
@@ -2934,7 +2934,7 @@ namespace CPS_NoneDisplay.Data
         /// </summary>
         private void Timer_Elapsed(object sender, System.Timers.ElapsedEventArgs e)
         {
-            string[] prots = SerialPort.GetPortNames();
+            string[] ports = SerialPort.GetPortNames();
             if (!flagRetry)
             {
                 flagRetry = true;
@@ -2955,9 +2955,9 @@ namespace CPS_NoneDisplay.Data
                         {
                             flagReadProtocol = false;
                             this.CloseComPort();
-                            if (pIdx < prots.Length)
+                            if (pIdx < ports.Length)
                             {
-                                if (ConfigComPort(prots[pIdx++]))
+                                if (ConfigComPort(ports[pIdx++]))
                                 {
                                     timesForRetry = 5;
                                     flagRetry = false;
