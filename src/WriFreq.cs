@@ -5,20 +5,6 @@ using System.Text;
 using System.Threading;
 using System.Windows.Forms;
 
-#pragma warning disable CS0168 // 声明了变量“e”，但从未使用过
-#pragma warning disable CS0168 // 声明了变量“w”，但从未使用过
-#pragma warning disable CS0168 // 声明了变量“b”，但从未使用过
-#pragma warning disable CS0168 // 声明了变量“r”，但从未使用过
-#pragma warning disable CS0168 // 声明了变量“s”，但从未使用过
-#pragma warning disable CS0414 // 字段“WriFreq.startSerchFreq”已被赋值，但从未用过它的值
-#pragma warning disable CS0414 // 字段“WriFreq.num”已被赋值，但从未用过它的值
-#pragma warning disable CS0162 // 检测到无法到达的代码
-#pragma warning disable CS0162 // 检测到无法到达的代码
-#pragma warning disable CS0414 // 字段“WriFreq.radioinfo”已被赋值，但从未用过它的值
-#pragma warning disable CS0414 // 字段“WriFreq.totel”已被赋值，但从未用过它的值
-#pragma warning disable CS0414 // 字段“WriFreq.TABLE_DTMF_WORD”已被赋值，但从未用过它的值
-#pragma warning disable CS0168 // 未使用的变量
-#pragma warning disable CS0219 // 被赋值为常量的变量，但未使用
 #pragma warning disable CS0414 // 未使用的字段
 namespace CPS_NoneDisplay.Data
 {
