@@ -166,26 +166,6 @@ namespace CPS_NoneDisplay.Data
         }
 
         /// <summary>
-        /// Returns an empty string for null input. For example, { 0x0A, 0xFF } gives "0AFF".
-        /// </summary>
-        private static string ToHexString(byte[] bytes)
-        {
-            string hexString = string.Empty;
-
-            if (bytes != null)
-            {
-                StringBuilder strB = new StringBuilder();
-
-                for (int i = 0; i < bytes.Length; i++)
-                {
-                    strB.Append(bytes[i].ToString("X2"));
-                }
-                hexString = strB.ToString();
-            }
-            return hexString;
-        }
-
-        /// <summary>
         /// 读写电台附加信息（序列号、嵌入信息）
         /// </summary>
         /// <returns></returns>
